@@ -613,7 +613,7 @@ namespace BelbeNix.DataManager
 			try
 			{
 				string dir = Assembly.GetExecutingAssembly().Location;
-				int i = dir.LastIndexOf(@"\");
+				int i = dir.LastIndexOf(Path.DirectorySeparatorChar);
 
 				string verifyDir = dir.Substring(0, i+1) + "Backup";
 

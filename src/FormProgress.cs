@@ -171,9 +171,10 @@ namespace BelbeNix.DataManager
 		private void UpdateTaskReal_UpdateComplete (Object sender, EventArgs e)
 		{
 			progressBar.Value = CompletePercent;
-			DialogResult = DialogResult.OK;
-			// The caller reads ClosingMessage after the dialog has closed.
+			// The caller reads ClosingMessage after the dialog has closed. It is taken before
+			// DialogResult is set, which under Mono closes the form and cancels the task at once.
 			ClosingMessage = "Update complete!\r\n" + UpdateTask.Report;
+			DialogResult = DialogResult.OK;
 			Close();
 		}
 
