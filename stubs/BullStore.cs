@@ -55,27 +55,23 @@ namespace BelbeNix.BullSignal
 		}
 
 		/// <summary>
-		/// A connection to the attached database, opened when asked. Opening fails when the
-		/// database file is missing: no empty database is made.
+		/// An unopened connection to the attached database, pooled when asked. Opening fails when
+		/// the database file is missing: no empty database is made.
 		/// </summary>
-		public static IDbConnection CreateConnection(bool open)
+		public static IDbConnection CreateConnection(bool pooling)
 		{
-			IDbConnection conn = new SqliteConnection(
-				"Data Source=" + DataFile(DataFolder, DatabaseName) + ";FailIfMissing=True");
-			if (open)
-			{
-				conn.Open();
-			}
-			return conn;
+			return new SqliteConnection("Data Source=" + DataFile(DataFolder, DatabaseName)
+				+ ";FailIfMissing=True;Pooling=" + pooling);
 		}
 
 		public static bool DatabaseAvailable()
 		{
 			try
 			{
-				using (IDbConnection conn = CreateConnection(true))
+				using (IDbConnection conn = CreateConnection())
 				using (IDbCommand cmd = conn.CreateCommand())
 				{
+					conn.Open();
 					cmd.CommandText = "SELECT COUNT(*) FROM Hist_Daily";
 					cmd.ExecuteScalar();
 				}

@@ -52,9 +52,10 @@ namespace BelbeNix.DataManager.Tests
 
 		public static void Exec(string sql)
 		{
-			using (SqliteConnection conn = (SqliteConnection)BullStore.CreateConnection(true))
+			using (SqliteConnection conn = (SqliteConnection)BullStore.CreateConnection())
 			using (SqliteCommand cmd = new SqliteCommand(sql, conn))
 			{
+				conn.Open();
 				cmd.ExecuteNonQuery();
 			}
 		}
@@ -65,15 +66,18 @@ namespace BelbeNix.DataManager.Tests
 		public static List<string> Rows(string sql)
 		{
 			List<string> rows = new List<string>();
-			using (SqliteConnection conn = (SqliteConnection)BullStore.CreateConnection(true))
+			using (SqliteConnection conn = (SqliteConnection)BullStore.CreateConnection())
 			using (SqliteCommand cmd = new SqliteCommand(sql, conn))
-			using (SqliteDataReader reader = cmd.ExecuteReader())
 			{
-				while (reader.Read())
+				conn.Open();
+				using (SqliteDataReader reader = cmd.ExecuteReader())
 				{
-					object[] values = new object[reader.FieldCount];
-					reader.GetValues(values);
-					rows.Add(String.Join("|", values));
+					while (reader.Read())
+					{
+						object[] values = new object[reader.FieldCount];
+						reader.GetValues(values);
+						rows.Add(String.Join("|", values));
+					}
 				}
 			}
 			return rows;
