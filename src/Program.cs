@@ -5,8 +5,8 @@ namespace BelbeNix.DataManager
 {
 	/// <summary>
 	/// Starts the Data Manager. No argument shows every tab; a page name (backup, restore,
-	/// download, cache, agent) shows only that page; nodownload drops the Download tab; import
-	/// starts the EOD importer instead.
+	/// download, cache) shows only that page, and the form refuses agent there; nodownload drops
+	/// the Download tab; import starts the EOD importer instead.
 	/// </summary>
 	public class Program
 	{
