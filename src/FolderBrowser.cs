@@ -1,12 +1,12 @@
-using System.Windows.Forms.Design;
+using System;
+using System.Windows.Forms;
 
 namespace BelbeNix.DataManager
 {
     /// <summary>
-    /// Deriving from FolderNameEditor is what gives access to its protected nested folder browser
-    /// type, which this class then uses.
+    /// Shows the folder browser dialog.
     /// </summary>
-    public class FolderBrowser : FolderNameEditor
+    public class FolderBrowser
     {
         #region Methods
         /// <summary>
@@ -16,16 +16,12 @@ namespace BelbeNix.DataManager
         /// <returns>The results.</returns>
         public static string ShowDialog(string startLocation)
         {
-            // Here the name resolves to the nested FolderNameEditor.FolderBrowser inherited from
-            // the base, not to this class. Renaming either one changes which type gets built.
-            FolderBrowser folderBrowser = new FolderBrowser();
+            FolderBrowserDialog folderBrowser = new FolderBrowserDialog();
 
             folderBrowser.Description = "Select a Directory";
-            folderBrowser.StartLocation = FolderBrowserFolder.Desktop;
-            folderBrowser.Style = FolderBrowserStyles.ShowTextBox;
-            folderBrowser.ShowDialog();
+            folderBrowser.RootFolder = Environment.SpecialFolder.Desktop;
 
-            return folderBrowser.DirectoryPath;
+            return folderBrowser.ShowDialog() == DialogResult.OK ? folderBrowser.SelectedPath : string.Empty;
         }
 
         /// <summary>
