@@ -62,6 +62,7 @@ namespace BelbeNix.DataManager.Tests
 		public void ClearIntradayCacheEmptiesTheCacheFolder()
 		{
 			Fixture.NewDatabase();
+			System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Fixture.NewFolder());
 			Directory.CreateDirectory(Path.Combine(CacheManager.CacheFolder, "BHP"));
 			File.WriteAllText(Path.Combine(CacheManager.CacheFolder, "a.dat"), "1");
 			File.WriteAllText(Path.Combine(CacheManager.CacheFolder, "BHP", "b.dat"), "2");
