@@ -662,6 +662,10 @@ namespace BelbeNix.DataManager {
 			if ( this._selectedPanel.Equals(1) ) {
 				this._dataImporterBackButton.Enabled = false;
 			}
+			// On step 2, Next also needs the line's fields to match the selected fields.
+			if ( this._selectedPanel.Equals(2) ) {
+				this._UpdateSelectedDataLineTextBox();
+			}
 		}
 		#endregion
 
@@ -793,8 +797,9 @@ namespace BelbeNix.DataManager {
 			// Prepare dataset to contain sample data...
 			DataSet ds = new DataSet();
 			ds.Tables.Add("Sample");
+			// <Skip> may be selected more than once: a name already taken gives a default one.
 			foreach ( string selectedItem in this._dataImporterSelectedList.Items )
-				ds.Tables["Sample"].Columns.Add(selectedItem);
+				ds.Tables["Sample"].Columns.Add(ds.Tables["Sample"].Columns.Contains(selectedItem) ? null : selectedItem);
 
 			string filePath = this._dataImporterFilePathTextBox.Text.Trim();
 			bool skip1stLine = this._dataImporterSkip1stLineSelect.Checked;
@@ -806,8 +811,9 @@ namespace BelbeNix.DataManager {
 				string line = sr.ReadLine();
 				// Retrieve sample data...
 				if ( line == null ) {
-					// This exception and the one below end reading early. The grid then shows only
-					// the rows already added.
+					// This exception and the one below end reading early, and so does a line with
+					// more fields than columns. The grid then shows only the rows already added,
+					// and the error is shown.
 					throw new Exception(FILEISEMPTY_ERROR);
 				} else {
 					if ( skip1stLine ) {
@@ -823,7 +829,8 @@ namespace BelbeNix.DataManager {
 						line = sr.ReadLine();
 					}
 				}
-			} catch {
+			} catch ( Exception ex ) {
+				MessageBox.Show("Error:\r\n" + ex.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			} finally {
 				// Test if StreamReader exists, if so close it...
 				if ( sr != null ) sr.Close();
@@ -854,8 +861,18 @@ namespace BelbeNix.DataManager {
 		/// </summary>
 		private void _ImporterThread() {
 			bool completed = false;
-			string filePath = this._dataImporterFilePathTextBox.Text.Trim();
-			bool skip1stLine = this._dataImporterSkip1stLineSelect.Checked;
+			string filePath = null;
+			bool skip1stLine = false;
+			string dateFormat = null;
+			IList selectedFields = null;
+			// This runs on a worker thread: the controls are read and updated on the UI thread,
+			// through Invoke.
+			this.Invoke(new MethodInvoker(delegate {
+				filePath = this._dataImporterFilePathTextBox.Text.Trim();
+				skip1stLine = this._dataImporterSkip1stLineSelect.Checked;
+				dateFormat = this._dataImporterDateFormatComboBox.Text.Trim();
+				selectedFields = new ArrayList(this._dataImporterSelectedList.Items);
+			}));
 			// Access file...
 			StreamReader sr = null;
 			try {
@@ -880,9 +897,11 @@ namespace BelbeNix.DataManager {
 				}
 
 				// ProgressBar...
-				this._dataImporterProgressBar.Maximum = dataLine.Count;
-				this._dataImporterProgressBar.Minimum = 0;
-				this._dataImporterProgressBar.Step = 1;
+				this.Invoke(new MethodInvoker(delegate {
+					this._dataImporterProgressBar.Maximum = dataLine.Count;
+					this._dataImporterProgressBar.Minimum = 0;
+					this._dataImporterProgressBar.Step = 1;
+				}));
 
 				IDbTransaction trans = null;
 				SqlCommandBuffer buffer = null;
@@ -923,7 +942,7 @@ namespace BelbeNix.DataManager {
 						// positions come from the order of the selected list.
 						string[] lineOfData = data.Trim().Split(this._separator.ToCharArray());
 						try {
-							( cmd.Parameters["@symbol"] as IDbDataParameter ).Value = lineOfData[this._dataImporterSelectedList.Items.IndexOf("Symbol")];
+							( cmd.Parameters["@symbol"] as IDbDataParameter ).Value = lineOfData[selectedFields.IndexOf("Symbol")];
 						} catch {
 							// Every parse failure is rethrown with a field-specific message. The
 							// outer catch shows that message and rolls back.
@@ -931,39 +950,39 @@ namespace BelbeNix.DataManager {
 						}
 
 						try {
-							( cmd.Parameters["@date"] as IDbDataParameter ).Value = DateTime.ParseExact(lineOfData[this._dataImporterSelectedList.Items.IndexOf("Date")], this._dataImporterDateFormatComboBox.Text.Trim(), null);
+							( cmd.Parameters["@date"] as IDbDataParameter ).Value = DateTime.ParseExact(lineOfData[selectedFields.IndexOf("Date")], dateFormat, null);
 						} catch {
 							throw new Exception("Invalid Date!");
 						}
 
 						try {
-							( cmd.Parameters["@open"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[this._dataImporterSelectedList.Items.IndexOf("Open")]);
+							( cmd.Parameters["@open"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[selectedFields.IndexOf("Open")]);
 						} catch {
 							throw new Exception("Invalid Open Price!");
 						}
 
 						try {
-							( cmd.Parameters["@high"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[this._dataImporterSelectedList.Items.IndexOf("High")]);
+							( cmd.Parameters["@high"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[selectedFields.IndexOf("High")]);
 						} catch {
 							throw new Exception("Invalid High Price!");
 						}
 
 						try {
-							( cmd.Parameters["@low"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[this._dataImporterSelectedList.Items.IndexOf("Low")]);
+							( cmd.Parameters["@low"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[selectedFields.IndexOf("Low")]);
 						} catch {
 							throw new Exception("Invalid Low Price!");
 						}
 
 						try {
-							( cmd.Parameters["@close"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[this._dataImporterSelectedList.Items.IndexOf("Close")]);
+							( cmd.Parameters["@close"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[selectedFields.IndexOf("Close")]);
 						} catch {
 							throw new Exception("Invalid Close Price!");
 						}
 
-						// Volume is looked up like the required fields. If it was removed from the
-						// selected list its index is -1, this throws, and no row is imported.
+						// Volume is optional: when it was removed from the selected list, 0 is stored,
+						// as for Value and Trades below.
 						try {
-							( cmd.Parameters["@volume"] as IDbDataParameter ).Value = Decimal.Parse(lineOfData[this._dataImporterSelectedList.Items.IndexOf("Volume")]);
+							( cmd.Parameters["@volume"] as IDbDataParameter ).Value = ( selectedFields.IndexOf("Volume") < 0 ) ? 0 : Decimal.Parse(lineOfData[selectedFields.IndexOf("Volume")]);
 						} catch {
 							throw new Exception("Invalid Volume!");
 						}
@@ -974,7 +993,7 @@ namespace BelbeNix.DataManager {
 
 						buffer.Execute(cmd);
 
-						this._dataImporterProgressBar.PerformStep();
+						this.BeginInvoke(new MethodInvoker(this._dataImporterProgressBar.PerformStep));
 					}
 					// Execute to insert data...
 					buffer.Flush();
@@ -985,7 +1004,9 @@ namespace BelbeNix.DataManager {
 					// the failed run is executed later.
 					if ( buffer != null ) buffer.Clear();
 					if ( trans != null ) trans.Rollback();
-					MessageBox.Show("A problem occured while importing data:\r\n" + ex.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					this.Invoke(new MethodInvoker(delegate {
+						MessageBox.Show("A problem occured while importing data:\r\n" + ex.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					}));
 				}
 				finally {
 					// The connection is created once per form and opened and closed per import
@@ -994,18 +1015,26 @@ namespace BelbeNix.DataManager {
 				}
 					
 				if ( completed )
-					MessageBox.Show("Import completed.", Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information);
-			} catch {
+					this.Invoke(new MethodInvoker(delegate {
+						MessageBox.Show("Import completed.", Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+					}));
+			} catch ( Exception ex ) {
+				// The file could not be read, or is empty, or holds only the skipped header line.
+				this.Invoke(new MethodInvoker(delegate {
+					MessageBox.Show("Error:\r\n" + ex.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				}));
 			} finally {
 				// Test if StreamReader exists, if so close it...
 				if ( sr != null ) sr.Close();
 				// The controls are re-enabled whatever the outcome, so a failed import can be
 				// retried with another date format.
-				this._startImportButton.Enabled = true;
-				this._dataImporterDateFormatComboBox.Enabled = true;
+				this.Invoke(new MethodInvoker(delegate {
+					this._startImportButton.Enabled = true;
+					this._dataImporterDateFormatComboBox.Enabled = true;
+				}));
 			}
 			// Test if importing has completed or not if completed close the form...
-			if ( completed ) { this.Close(); }
+			if ( completed ) { this.Invoke(new MethodInvoker(this.Close)); }
 		}
 		
 		private void AddParam(IDbCommand cmd, string paramName, DbType type)
@@ -1217,8 +1246,9 @@ namespace BelbeNix.DataManager {
 			if ( !selectedItem.Equals(SKIPDATAFIELD_STRING) ) {
 				this._dataImporterAvailableList.Items.Add(selectedItem);
 			}
-			// Remove selected item from selected item list...
-			this._dataImporterSelectedList.Items.Remove(selectedItem);
+			// Remove selected item from selected item list, at its index since <Skip> may be there
+			// more than once...
+			this._dataImporterSelectedList.Items.RemoveAt(this._dataImporterSelectedList.SelectedIndex);
 			// Ensure new selected index is not below the the zero minimum value...
 			this._dataImporterSelectedList.SelectedIndex = ( index < 0 ) ? 0 : index;
 			this._UpdateStep2ButtonState();

@@ -20,6 +20,7 @@ namespace BelbeNix.DataManager
 
             folderBrowser.Description = "Select a Directory";
             folderBrowser.RootFolder = Environment.SpecialFolder.Desktop;
+            folderBrowser.SelectedPath = startLocation;
 
             return folderBrowser.ShowDialog() == DialogResult.OK ? folderBrowser.SelectedPath : string.Empty;
         }

@@ -596,13 +596,16 @@ namespace BelbeNix.DataManager
 
 			try
 			{
-				backupDestinationFolder = (string)RegRoot.GetValue("BackupDestination");
-				if(backupDestinationFolder == null)
-					backupDestinationFolder = String.Empty;
+				using (RegistryKey regRoot = RegRoot)
+				{
+					backupDestinationFolder = (string)regRoot.GetValue("BackupDestination");
+					if(backupDestinationFolder == null)
+						backupDestinationFolder = String.Empty;
 	
-				restoreFolder = (string)RegRoot.GetValue("RestoreDestination");
-				if(restoreFolder == null)
-					restoreFolder = String.Empty;
+					restoreFolder = (string)regRoot.GetValue("RestoreDestination");
+					if(restoreFolder == null)
+						restoreFolder = String.Empty;
+				}
 			}
 			catch
 			{
@@ -643,8 +646,11 @@ namespace BelbeNix.DataManager
 
 			try
 			{
-				this.RegRoot.SetValue("BackupDestination", backupDestinationFolder);
-				this.RegRoot.SetValue("RestoreDestination", restoreFolder);
+				using (RegistryKey regRoot = this.RegRoot)
+				{
+					regRoot.SetValue("BackupDestination", backupDestinationFolder);
+					regRoot.SetValue("RestoreDestination", restoreFolder);
+				}
 			}
 			catch
 			{}
@@ -762,11 +768,14 @@ namespace BelbeNix.DataManager
             // owns it, the zero-timeout wait fails and the application counts as running.
             mutex = new System.Threading.Mutex(true, "BelbeNix.BullCharts.Instance");
 
+            // This process's handle is closed either way, so the check can be repeated on later
+            // clicks.
             if (!mutex.WaitOne(0, false))
+            {
+                mutex.Close();
                 return true;
+            }
 
-            // Closes this process's handle when no other instance was found, so the check can be
-            // repeated on later clicks.
             mutex.Close();
             return false;
         }
@@ -822,8 +831,12 @@ namespace BelbeNix.DataManager
 				    _bcb = new BackupManager.BackupProgress(BackupProgress);
                 }
 
+                // Removed first: a cancelled or failed backup leaves the handler subscribed.
                 if (_bcb != null)
+                {
+                    _bmgr.BackupProgressEvent -= _bcb;
                     _bmgr.BackupProgressEvent += _bcb;
+                }
 
 				// SQL Server
 				_bmgr.Backup(_dbserver, BullStore.DatabaseName, destinationFolder);
@@ -898,12 +911,12 @@ namespace BelbeNix.DataManager
             if (percentCompleted == -1 || percentCompleted == maxPercent) // -1: canceled
             {
                 // Setting DialogResult closes the modal progress dialog. That returns control to
-                // backupButton_Click with OK for both completion and cancellation.
+                // backupButton_Click with OK on completion and Cancel on cancellation.
                 try
                 {
                     if (_formProgress.Visible)
                     {
-                        _formProgress.DialogResult = DialogResult.OK;
+                        _formProgress.DialogResult = (percentCompleted == -1) ? DialogResult.Cancel : DialogResult.OK;
                         _formProgress.Message = (percentCompleted == -1) ? "Canceled" : "Completed";
                     }
                 }
@@ -1006,8 +1019,12 @@ namespace BelbeNix.DataManager
 				    _rcb = new RestoreManager.RestoreProgress(RestoreProgress);
                 }
 
+                // Removed first: a cancelled or failed restore leaves the handler subscribed.
                 if (_rcb != null)
+                {
+                    _rmgr.RestoreProgressEvent -= _rcb;
                     _rmgr.RestoreProgressEvent += _rcb;
+                }
 
 				// Restore starts first. The progress dialog is then shown modally, the same way as
 				// for backup.
@@ -1031,16 +1048,18 @@ namespace BelbeNix.DataManager
 
                         SaveSettings();
 
-						// Only the Restore tab remains when the constructor could not reach the
-						// database. A successful restore brings the other tabs back. Restore is
-						// removed and re-added so the order becomes Backup, Restore, Download,
-						// Cache, Agent. Index 1 keeps Restore selected.
-						if (tabControl.TabPages.Count <= 1)
+						// Outside single mode, only the Restore tab remains when the constructor could
+						// not reach the database. A successful restore brings the other tabs back,
+						// Download only without nodownload. Restore is removed and re-added so the
+						// order becomes Backup, Restore, Download, Cache, Agent. Index 1 keeps
+						// Restore selected.
+						if (!_singleMode && tabControl.TabPages.Count <= 1)
 						{
                             tabControl.TabPages.Add(BackupPage);
                             tabControl.TabPages.Remove(RestorePage);
                             tabControl.TabPages.Add(RestorePage);
-                            tabControl.TabPages.Add(DownloadPage);
+                            if (!_nodownload)
+                                tabControl.TabPages.Add(DownloadPage);
                             tabControl.TabPages.Add(CachePage);
                             tabControl.TabPages.Add(AgentPage);
                             tabControl.SelectedIndex = 1;
@@ -1109,11 +1128,11 @@ namespace BelbeNix.DataManager
             {
                 try
                 {
-                    // Closes the progress dialog with OK, so restoreButton_Click takes its
-                    // non-cancel path even when -1 arrives.
+                    // Closes the progress dialog with OK on completion and Cancel when -1 arrives,
+                    // so restoreButton_Click takes its cancel path then.
                     if (_formProgress.Visible)
                     {
-                        _formProgress.DialogResult = DialogResult.OK;
+                        _formProgress.DialogResult = (percentCompleted == -1) ? DialogResult.Cancel : DialogResult.OK;
                         _formProgress.Message = (percentCompleted == -1) ? "Canceled" : "Completed";
                     }
                 }

@@ -164,8 +164,6 @@ namespace BelbeNix.DataManager
 				}
 			} catch (NoDataAvailableException) {
 				// data is already up to date
-			} catch {
-				// ignore
 			} finally {
 				if (reader != null) {
 					reader.Close();
@@ -234,9 +232,6 @@ namespace BelbeNix.DataManager
 
 			SqlCommandBuffer buffer = null;
 			IDbTransaction tran = null;
-			// The count is added before any write, so it includes rows whose transaction is later
-			// rolled back.
-			_recordCount+=e.Intervals.Count;
 			IDbConnection conn = BullStore.CreateConnection();
 			try {
 				// A cancel that arrives between days is caught here, before a connection is opened
@@ -327,6 +322,7 @@ namespace BelbeNix.DataManager
 				// All of a day's rows commit together, so a failure or a cancel leaves that day
 				// exactly as it was.
 				tran.Commit();
+				_recordCount+=e.Intervals.Count;
 			} catch (UserInterruptException) {
 				// Cancelling discards pending commands and rolls back without raising
 				// ExceptionThrown, so a cancel is not reported as an error.

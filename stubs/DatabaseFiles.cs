@@ -8,8 +8,8 @@ using BelbeNix.BullSignal;
 namespace BelbeNix.Utils.Database
 {
 	/// <summary>
-	/// Copies files on a worker thread. Progress (0..10000, -1 after a cancel) is raised through
-	/// the SynchronizationContext of the thread that started the copy.
+	/// Copies files on a worker thread. Progress (0..10000, -1 after a cancel or a failure) is
+	/// raised through the SynchronizationContext of the thread that started the copy.
 	/// </summary>
 	public abstract class FileCopyManager
 	{
@@ -38,7 +38,8 @@ namespace BelbeNix.Utils.Database
 		}
 
 		/// <summary>
-		/// Copies each source to its target; a source that does not exist gives an empty file.
+		/// Copies each source to its target; a source that does not exist gives an empty file, and
+		/// a source that is its own target stays as it is.
 		/// </summary>
 		protected void StartCopy(string[] sources, string[] targets)
 		{
@@ -61,6 +62,10 @@ namespace BelbeNix.Utils.Database
 				byte[] buffer = new byte[65536];
 				for (int i = 0; i < sources.Length && !_cancelled; i++)
 				{
+					if (Path.GetFullPath(sources[i]) == Path.GetFullPath(targets[i]))
+					{
+						continue;
+					}
 					using (Stream output = File.Create(targets[i]))
 					{
 						if (!File.Exists(sources[i]))
@@ -84,6 +89,10 @@ namespace BelbeNix.Utils.Database
 					OnCopied();
 					result = MaxProgress;
 				}
+			}
+			catch (Exception)
+			{
+				// A copy that fails ends as a cancelled one does, with -1.
 			}
 			finally
 			{

@@ -58,8 +58,21 @@ namespace BelbeNix.DataManager.Tests
 			}
 		}
 
+		/// <summary>
+		/// Restores BullStore.mdf and BullStore.ldf from the backup folder into the folder, and
+		/// returns the form's tabs.
+		/// </summary>
+		private static string Restore(ModalBoxes boxes, FormDataManager form, string backup, string folder)
+		{
+			Fixture.Field<TextBox>(form, "restoreDataFileTextBox").Text = Path.Combine(backup, "BullStore.mdf");
+			Fixture.Field<TextBox>(form, "restoreLogFileTextBox").Text = Path.Combine(backup, "BullStore.ldf");
+			Fixture.Field<TextBox>(form, "restoreFolderTextBox").Text = folder;
+			Fixture.Handle(form, "restoreButton_Click");
+			return string.Join(",", Fixture.Field<TabControl>(form, "tabControl").TabPages.Cast<TabPage>().Select(p => p.Text));
+		}
+
 		[Fact]
-		public void RestoreAttachesTheCopy_AndBringsTheOtherTabsBack()
+		public void RestoreAttachesTheCopy_AndBringsTheOtherTabsBack_ButNotInSingleModeOrWithoutDownload()
 		{
 			string backup = Fixture.NewDatabase();
 			Fixture.Exec("INSERT INTO Hist_Daily VALUES ('BHP','2026-12-04 00:00:00',1,2,0.5,1.5,100,150,3)");
@@ -67,17 +80,53 @@ namespace BelbeNix.DataManager.Tests
 			BullStore.DataFolder = Fixture.NewFolder();
 			string restored = Path.Combine(Fixture.NewFolder(), "Restored");
 			using (ModalBoxes boxes = new ModalBoxes())
+			{
+				using (FormDataManager form = OpenForm())
+				{
+					Assert.Equal("Backup,Restore,Download,Cache,DataAgent.NET", Restore(boxes, form, backup, restored));
+					Assert.Contains("Restoration is completed.", boxes.Texts);
+				}
+				Assert.Equal(restored, BullStore.DataFolder);
+				Assert.Equal(new[] {"BHP|1.5"}, Fixture.Rows("SELECT Symbol, [Close] FROM Hist_Daily"));
+
+				using (FormDataManager form = new FormDataManager(FormDataManager.Page.RESTOREPAGE, true, false))
+				{
+					Assert.Equal("Restore", Restore(boxes, form, backup, Fixture.NewFolder()));
+				}
+				BullStore.DataFolder = Fixture.NewFolder();
+				using (FormDataManager form = new FormDataManager(FormDataManager.Page.BACKUPPAGE, false, true))
+				{
+					Assert.Equal("Backup,Restore,Cache,DataAgent.NET", Restore(boxes, form, backup, Fixture.NewFolder()));
+				}
+			}
+		}
+
+		/// <summary>
+		/// A folder in the place of BullStore.ldf makes the copy fail, which ends as a cancel does.
+		/// </summary>
+		[Fact]
+		public void AFailedCopyIsNotReportedAsCompleted()
+		{
+			string database = Fixture.NewDatabase();
+			string backup = Fixture.NewFolder();
+			Directory.CreateDirectory(Path.Combine(backup, "BullStore.ldf"));
+			using (ModalBoxes boxes = new ModalBoxes())
 			using (FormDataManager form = OpenForm())
 			{
-				Fixture.Field<TextBox>(form, "restoreDataFileTextBox").Text = Path.Combine(backup, "BullStore.mdf");
-				Fixture.Field<TextBox>(form, "restoreLogFileTextBox").Text = Path.Combine(backup, "BullStore.ldf");
-				Fixture.Field<TextBox>(form, "restoreFolderTextBox").Text = restored;
-				Fixture.Handle(form, "restoreButton_Click");
-				Assert.Contains("Restoration is completed.", boxes.Texts);
-				Assert.Equal(5, Fixture.Field<TabControl>(form, "tabControl").TabPages.Count);
+				Fixture.Field<TextBox>(form, "backupDestinationFolderTextBox").Text = backup;
+				Fixture.Handle(form, "backupButton_Click");
+				Assert.DoesNotContain("Backup is completed.", boxes.Texts);
+
+				File.WriteAllText(Path.Combine(database, "BullStore.ldf"), "");
+				Restore(boxes, form, database, backup);
+				Assert.DoesNotContain("Restoration is completed.", boxes.Texts);
 			}
-			Assert.Equal(restored, BullStore.DataFolder);
-			Assert.Equal(new[] {"BHP|1.5"}, Fixture.Rows("SELECT Symbol, [Close] FROM Hist_Daily"));
+			Assert.Equal(database, BullStore.DataFolder);
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Preferences.RegistryPath))
+			{
+				Assert.NotEqual(backup, key.GetValue("BackupDestination"));
+				Assert.NotEqual(backup, key.GetValue("RestoreDestination"));
+			}
 		}
 
 		[Fact]
