@@ -62,7 +62,7 @@ namespace BelbeNix.DataManager.Tests
 		/// Restores BullStore.mdf and BullStore.ldf from the backup folder into the folder, and
 		/// returns the form's tabs.
 		/// </summary>
-		private static string Restore(ModalBoxes boxes, FormDataManager form, string backup, string folder)
+		private static string Restore(FormDataManager form, string backup, string folder)
 		{
 			Fixture.Field<TextBox>(form, "restoreDataFileTextBox").Text = Path.Combine(backup, "BullStore.mdf");
 			Fixture.Field<TextBox>(form, "restoreLogFileTextBox").Text = Path.Combine(backup, "BullStore.ldf");
@@ -83,7 +83,7 @@ namespace BelbeNix.DataManager.Tests
 			{
 				using (FormDataManager form = OpenForm())
 				{
-					Assert.Equal("Backup,Restore,Download,Cache,DataAgent.NET", Restore(boxes, form, backup, restored));
+					Assert.Equal("Backup,Restore,Download,Cache,DataAgent.NET", Restore(form, backup, restored));
 					Assert.Contains("Restoration is completed.", boxes.Texts);
 				}
 				Assert.Equal(restored, BullStore.DataFolder);
@@ -91,12 +91,12 @@ namespace BelbeNix.DataManager.Tests
 
 				using (FormDataManager form = new FormDataManager(FormDataManager.Page.RESTOREPAGE, true, false))
 				{
-					Assert.Equal("Restore", Restore(boxes, form, backup, Fixture.NewFolder()));
+					Assert.Equal("Restore", Restore(form, backup, Fixture.NewFolder()));
 				}
 				BullStore.DataFolder = Fixture.NewFolder();
 				using (FormDataManager form = new FormDataManager(FormDataManager.Page.BACKUPPAGE, false, true))
 				{
-					Assert.Equal("Backup,Restore,Cache,DataAgent.NET", Restore(boxes, form, backup, Fixture.NewFolder()));
+					Assert.Equal("Backup,Restore,Cache,DataAgent.NET", Restore(form, backup, Fixture.NewFolder()));
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace BelbeNix.DataManager.Tests
 				Assert.DoesNotContain("Backup is completed.", boxes.Texts);
 
 				File.WriteAllText(Path.Combine(database, "BullStore.ldf"), "");
-				Restore(boxes, form, database, backup);
+				Restore(form, database, backup);
 				Assert.DoesNotContain("Restoration is completed.", boxes.Texts);
 			}
 			Assert.Equal(database, BullStore.DataFolder);
