@@ -16,7 +16,7 @@ namespace BelbeNix.DataManager
 {
 	public class FormDataManager : Form
     {
-        private readonly string _dbserver = Environment.OSVersion.Platform == PlatformID.Win32Windows ? "(local)" : "(local)";
+        private readonly string _dbserver = "(local)";
         private DataUpdater _dataUpdater;
 		private bool _restoring = false;
 		private bool _backingup = false;
@@ -618,12 +618,12 @@ namespace BelbeNix.DataManager
 				string dir = Assembly.GetExecutingAssembly().Location;
 				int i = dir.LastIndexOf(Path.DirectorySeparatorChar);
 
-				string verifyDir = dir.Substring(0, i+1) + "Backup";
+				string backupDir = dir.Substring(0, i+1) + "Backup";
 
 				string restoreDir = dir.Substring(0, i);
 
 				this.backupDestinationFolderTextBox.Text = 
-					backupDestinationFolder == String.Empty ? verifyDir : backupDestinationFolder;
+					backupDestinationFolder == String.Empty ? backupDir : backupDestinationFolder;
 				this.restoreFolderTextBox.Text = 
 					restoreFolder == String.Empty ? restoreDir : restoreFolder;
 			}

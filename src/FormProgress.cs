@@ -161,7 +161,7 @@ namespace BelbeNix.DataManager
 			// outside Minimum..Maximum.
 			percentComplete = Math.Max(0, Math.Min(CompletePercent, percentComplete));
 			// For example, 50% gives 95*50/100+5 = 52. The range 0..100 maps to 5..100.
-			int displayPercent = (100 - StartupPercent)*percentComplete/CompletePercent + StartupPercent;
+			int displayPercent = (CompletePercent - StartupPercent)*percentComplete/CompletePercent + StartupPercent;
 			progressBar.Value = displayPercent;
 		}
 
