@@ -64,7 +64,7 @@ namespace BelbeNix.DataManager {
 		private Label _dataImporterStep3Description2;
 
 		//Step1
-		private int _selectedPanel = 1;
+		private int _selectedPanel = STARTUP_PANEL_INDEX;
 		private string _selectedLine = String.Empty;
 		private string _separator = COMMA_SEPARATOR;
 		//Step2
@@ -776,7 +776,7 @@ namespace BelbeNix.DataManager {
 				string dateFormat = this._dataImporterDateFormatComboBox.Text.Trim();
 				// A null provider makes ParseExact use the current culture. Any parse failure
 				// lands in the catch and disables Start Import.
-				DateTime date = DateTime.ParseExact(dateString, dateFormat, null);
+				DateTime.ParseExact(dateString, dateFormat, null);
 				this._startImportButton.Enabled = true;
 			} catch {
 				this._startImportButton.Enabled = false;
@@ -1129,7 +1129,7 @@ namespace BelbeNix.DataManager {
 					// The stream opened here is separate from the one used by the Skip handler,
 					// which reopens the file by path.
 					fileStr = (FileStream)fileDialog.OpenFile();
-					stReader = new StreamReader((Stream)fileStr);
+					stReader = new StreamReader(fileStr);
 					// Only the first line is read here. It seeds separator detection and the date
 					// preview.
 					this._selectedLine = stReader.ReadLine();
@@ -1164,7 +1164,6 @@ namespace BelbeNix.DataManager {
 		/// accordingly.
 		/// </summary>
 		private void _dataImporterSkip1stLineSelect_CheckedChanged(object sender, System.EventArgs e) {
-			FileStream fileStr = null;
 			StreamReader stReader = null;
 
 			try {
@@ -1202,7 +1201,6 @@ namespace BelbeNix.DataManager {
 			} finally {
 				// Test if StreamReader exists, if so close it...
 				if ( stReader != null ) stReader.Close();
-				if ( fileStr != null ) fileStr.Close();
 			}
 
 		}
